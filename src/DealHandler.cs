@@ -25,8 +25,8 @@ public class DealHandler : MonoBehaviour
     void Start()
     {
         CalculateHighestBid();
-        // T1 shows sheep count, T2 money and T3 target by their HUD names, but Update writes
-        // stock, TargetAmount and EarnedAmount into them in that order.
+        // T1 shows sheep count, T2 money and T3 target by their HUD names; Update writes
+        // stock, EarnedAmount and TargetAmount into them in that order.
         T1 = GameplayManager.Instance.hud.CurrentSheeps;
         T2 = GameplayManager.Instance.hud.CurrentMoney;
         T3 = GameplayManager.Instance.hud.Target;
@@ -68,8 +68,8 @@ public class DealHandler : MonoBehaviour
         if (T1 && T2 && T3)
         {
             T1.text = NumberofAvailableProducts.ToString();
-            T2.text = TargetAmount.ToString();
-            T3.text = EarnedAmount.ToString();
+            T2.text = EarnedAmount.ToString();
+            T3.text = TargetAmount.ToString();
         }
     }
     /// <summary>

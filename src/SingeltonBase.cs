@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Lazy singleton: it uses an existing T in the scene, or makes a hidden one that is not saved.
 /// </summary>
-public class SingeltonBase1<T> : MonoBehaviour where T : Component
+public class SingeltonBase<T> : MonoBehaviour where T : Component
 {
     private static T _instance;
 

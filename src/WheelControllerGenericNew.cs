@@ -192,9 +192,11 @@ public class WheelControllerGenericNew : MonoBehaviour {
         {
             // Advances only when the finished level is the value held in unlockLevelsArrays[0].
             // Replaying an earlier level unlocks nothing. For example, finishing level 3 while it
-            // holds 3 sets it to 4 and marks unlockLevelsArraysNew[3].
+            // holds 3 sets it to 4 and marks unlockLevelsArraysNew[3]; after the last level there
+            // is no flag left to mark.
             UserPrefs.unlockLevelsArrays[0]++;
-            UserPrefs.unlockLevelsArraysNew[UserPrefs.unlockLevelsArrays[0] - 1] = true;
+            if (UserPrefs.unlockLevelsArrays[0] <= UserPrefs.unlockLevelsArraysNew.Length)
+                UserPrefs.unlockLevelsArraysNew[UserPrefs.unlockLevelsArrays[0] - 1] = true;
         }
         SingeltonBase<GameManager>.Instance.ChangeState(GameManager.SoundState.LEVELSUCCESSSOUND, GameManager.GameState.LEVELCOMPLETE);
 

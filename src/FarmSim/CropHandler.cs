@@ -13,6 +13,8 @@ namespace FarmSim {
 
         // Use this for initialization
         void Start() {
+            CreateCrop();
+            StartDancing();
             RegisterCrop();
         }
 

@@ -15,6 +15,7 @@ namespace FarmSim
 
         public virtual void StageComplete()
         {
+            StageCompleteReal();
         }
 
         /// <summary>

@@ -310,9 +310,9 @@ namespace FarmSim
             if (UserPrefs.currentLevel == UserPrefs.unlockLevelsArrays[0])
             {
                 UserPrefs.unlockLevelsArrays[0]++;
-                // Example: finishing level 3 of 3 makes the counter 4, and the bounds check keeps
-                // the write inside unlockLevelsArraysNew.
-                if (UserPrefs.unlockLevelsArrays[0] < UserPrefs.unlockLevelsArraysNew.Length)
+                // Example: finishing level 2 of 3 makes the counter 3 and unlocks level 3; finishing
+                // level 3 of 3 makes it 4, past the last flag, so nothing is written.
+                if (UserPrefs.unlockLevelsArrays[0] <= UserPrefs.unlockLevelsArraysNew.Length)
                     UserPrefs.unlockLevelsArraysNew[UserPrefs.unlockLevelsArrays[0] - 1] = true;
             }
 

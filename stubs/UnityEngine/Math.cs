@@ -169,6 +169,16 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float PI = (float)Math.PI;
+        public const float Rad2Deg = 180f / PI;
+        public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
+        /// <summary>Shortest difference between two angles in degrees, -180 to 180.</summary>
+        public static float DeltaAngle(float current, float target)
+        {
+            float d = (target - current) % 360f;
+            if (d > 180f) d -= 360f;
+            if (d < -180f) d += 360f;
+            return d;
+        }
         public static float Min(float a, float b) => a < b ? a : b;
         public static int Min(int a, int b) => a < b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;
