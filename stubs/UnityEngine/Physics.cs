@@ -90,6 +90,8 @@ namespace UnityEngine
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider a = colliders[i], b = colliders[j];
+                    // A message earlier in this step may have turned a collider off.
+                    if (!a.enabled || !b.enabled || !a || !b) continue;
                     Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
                     if ((ra == null && rb == null) || (ra != null && ra == rb) || !Overlap(a, b)) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
