@@ -32,14 +32,7 @@ public class FarmLevel
         level.Prefabs.SetActive(false);
 
         // The HUD comes first: its Start binds the progress bar that the level's first task uses.
-        level.Hud = Child(level.Root, "HUD").AddComponent<HUDMenuEventListner>();
-        var progressBar = Child(level.Hud.gameObject, "ProgressBar");
-        progressBar.AddComponent<Animator>();
-        level.Hud.progressLabel = Child(progressBar, "progressLabel").AddComponent<UILabel>();
-        Placeholders.Fill(level.Hud);
-        level.Hud.boostBtn.AddComponent<TweenScale>();
-        level.Hud.leftRespawnBtn.AddComponent<TweenScale>();
-        Child(level.Hud.tutorialPanel, "tutorialLabel").AddComponent<UILabel>();
+        level.Hud = BuildHud(level.Root);
 
         var camera = Child(level.Root, "Main Camera");
         camera.tag = "MainCamera";
@@ -101,6 +94,20 @@ public class FarmLevel
             }
         };
         return level;
+    }
+
+    /// <summary>The HUD, with blank placeholders for its panels, labels and buttons.</summary>
+    public static HUDMenuEventListner BuildHud(GameObject parent)
+    {
+        var hud = Child(parent, "HUD").AddComponent<HUDMenuEventListner>();
+        var progressBar = Child(hud.gameObject, "ProgressBar");
+        progressBar.AddComponent<Animator>();
+        hud.progressLabel = Child(progressBar, "progressLabel").AddComponent<UILabel>();
+        Placeholders.Fill(hud);
+        hud.boostBtn.AddComponent<TweenScale>();
+        hud.leftRespawnBtn.AddComponent<TweenScale>();
+        Child(hud.tutorialPanel, "tutorialLabel").AddComponent<UILabel>();
+        return hud;
     }
 
     public static GameObject Child(GameObject parent, string name)

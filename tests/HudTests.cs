@@ -9,16 +9,9 @@ public class HudTests : EngineTest
     {
         UserPrefs.isCheckpointCollected = false; // a run from the level's start
         var root = Inactive("Level");
-        var hud = FarmLevel.Child(root, "HUD").AddComponent<HUDMenuEventListner>();
+        var hud = FarmLevel.BuildHud(root);
         hud.tag = "Hud";
         hud.gameObject.AddComponent<UIPanel>();
-        var bar = FarmLevel.Child(hud.gameObject, "ProgressBar");
-        bar.AddComponent<Animator>();
-        hud.progressLabel = FarmLevel.Child(bar, "progressLabel").AddComponent<UILabel>();
-        Placeholders.Fill(hud);
-        hud.boostBtn.AddComponent<TweenScale>();
-        hud.leftRespawnBtn.AddComponent<TweenScale>();
-        FarmLevel.Child(hud.tutorialPanel, "tutorialLabel").AddComponent<UILabel>();
         var car = FarmLevel.Child(root, "Car");
         car.tag = "Player2";
         car.transform.position = new Vector3(2, 0, 3);

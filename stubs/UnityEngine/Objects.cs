@@ -40,11 +40,8 @@ namespace UnityEngine
         }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            T copy = (T)Engine.Clone(original, true, position, rotation);
-            return copy;
-        }
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
+            (T)Engine.Clone(original, true, position, rotation);
         public static void Destroy(Object obj, float t = 0f) => Engine.Destroy(obj, t);
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => Engine.FindObjectOfType(type);
