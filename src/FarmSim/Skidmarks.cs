@@ -14,7 +14,6 @@ namespace FarmSim
         /// Indexed by FarmersJob; an empty entry means that job leaves no marks.
         /// </summary>
         public GameObject[] marks = { };
-        public FarmersJob CurrentJob { get; private set; }
 
         void Awake()
         {
@@ -23,7 +22,6 @@ namespace FarmSim
 
         public void UpdateSkidmarkType(FarmersJob job)
         {
-            CurrentJob = job;
             for (int i = 0; i < marks.Length; i++)
             {
                 if (marks[i])
