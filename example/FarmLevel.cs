@@ -135,7 +135,7 @@ public class FarmLevel
         return vehicle;
     }
 
-    static FarmHandler Field(GameObject root, int rows, int columns)
+    public static FarmHandler Field(GameObject root, int rows, int columns)
     {
         var field = Child(root, "Field");
         field.tag = "Field";

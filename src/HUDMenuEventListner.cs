@@ -914,8 +914,8 @@ public class HUDMenuEventListner : MonoBehaviour {
 
     public void UpdateProgressBar(float newProgressRatio)
     {
-        // Shown as a whole percentage capped at 100, so a ratio of 1.2 displays "100%".
-        progressLabel.text = Mathf.Min((int)(100 * newProgressRatio), 100).ToString() + "%";
+        // Shown as the nearest whole percentage capped at 100, so a ratio of 1.2 displays "100%".
+        progressLabel.text = Mathf.Min(Mathf.RoundToInt(100 * newProgressRatio), 100).ToString() + "%";
         progressBarAnim.SetTrigger("blink");
     }
     #endregion

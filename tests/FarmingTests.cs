@@ -220,11 +220,13 @@ public class FarmingTests : EngineTest
         var crops = l.Farm.finishAt83.GetComponentsInChildren<CropHandler>();
         Engine.Run(1);
         v.rotation = Quaternion.identity;
-        // Facing +z just behind each block, it enters one new block a frame.
+        int n = 0;
+        // Facing +z just behind each block, it enters one new block a frame: n blocks show "n%".
         foreach (var c in crops)
         {
             v.position = c.transform.position - new Vector3(0, 0, 0.1f);
             Engine.Frame();
+            Assert.Equal(Mathf.Min(++n, 100) + "%", l.Hud.progressLabel.text);
         }
         Assert.Equal(100, crops.Count(c => !c.enabled));
         Assert.Same(l.Levels.CurrentLevel.levelTasks[1], l.Levels.CurrentLevelTask);

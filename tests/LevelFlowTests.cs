@@ -26,17 +26,34 @@ public class LevelFlowTests : EngineTest
         var t = FarmLevel.Child(l.Root, "Tractor");
         t.AddComponent<EVP.VehicleViewConfig>();
         t.AddComponent<EVP.VehicleController>();
+        t.AddComponent<EVP.VehicleAudio>();
         var d = t.AddComponent<DrivingLevel>();
         d.tractorTrolley = t;
         return new LevelManager.LevelTask { isFarmersTask = false, transportLevelInfo = d };
     }
 
     [Fact]
-    public void FarmingLevelIsDrivenToCompletionAndUnlocksLevel2()
+    public void FieldTasksAreDrivenOneVehicleAtATimeToCompletionAndUnlockLevel2()
     {
-        var l = Started(null, 10, 10);
-        l.Hud.ToggleAI();
-        Engine.Run(75f);
+        var l = Started(l =>
+        {
+            var f2 = FarmLevel.Field(l.Root, 10, 10);
+            f2.transform.position = new Vector3(0, 0, 40);
+            l.Levels.allFarms = new[] { l.Farm, f2 };
+            l.Levels.levels[0].levelTasks = new[] { FarmersJob.cultivate, FarmersJob.sow, FarmersJob.cultivate }
+                .Select((job, i) => new LevelManager.LevelTask { FarmIndex = i / 2, farmersTask = job }).ToArray();
+        }, 10, 10);
+        EVP.VehicleController v = null;
+        foreach (var task in l.Levels.CurrentLevel.levelTasks)
+        {
+            Assert.True(v == null && Time.time < 250);
+            v = l.Gameplay.currentVehicle;
+            l.Hud.ToggleAI();
+            while (l.Levels.CurrentLevelTask == task && State != GameState.LEVELCOMPLETE && Time.time < 250) Engine.Frame();
+            Engine.Frames(2);
+        }
+        Assert.True(v && l.Farm.sprayCrops[0].activeSelf);
+        Assert.All(Logs, m => Assert.StartsWith("Log", m));
         Assert.Equal("100%", l.Hud.progressLabel.text);
         Assert.Equal(GameState.LEVELCOMPLETE, State);
         Assert.True(UserPrefs.unlockLevelsArraysNew[1]);
@@ -94,6 +111,11 @@ public class LevelFlowTests : EngineTest
         Assert.Same(tractor, l.Player.transform.parent);
         Assert.Same(tractor, l.MainCamera.GetComponent<EVP.VehicleCameraController>().target);
         Assert.True(l.Hud.btnFwdDrive.activeSelf && l.Farm.sprayCrops[0].activeSelf);
+        Input.SetKey(KeyCode.X, true);
+        Engine.Frames(2);
+        Assert.True(l.Player.activeSelf && l.Player.transform.parent == null);
+        l.Levels.levelComplete();
+        Assert.False(tractor.GetComponent<EVP.VehicleAudio>().enabled);
     }
 
     [Fact]

@@ -60,6 +60,7 @@ namespace FarmSim
 
         public void DeactivateFarm()
         {
+            isActiveFarm = false;
             DestroyVehicle();
             OnJobComplete();
         }
@@ -238,12 +239,15 @@ namespace FarmSim
         }
 
         /// <summary>
-        /// Re-enables colliders and CropHandlers disabled while working, then hides the grid.
+        /// Hides the grid, then re-enables colliders and CropHandlers disabled while working, so the
+        /// blocks are live when the grid is shown again (hiding runs CropHandler.OnDisable, which
+        /// turns its collider off).
         /// </summary>
         private void ResetAndDisableFarmCollidersToFinishAt83()
         {
+            finishAt83.SetActive(false);
             finishAt83.GetComponent<Collider>().enabled = true;
-            var finishColliders = finishAt83.GetComponentsInChildren<Collider>();
+            var finishColliders = finishAt83.GetComponentsInChildren<Collider>(true);
             foreach (var f in finishColliders)
             {
                 f.enabled = true;
@@ -253,7 +257,6 @@ namespace FarmSim
                     f.GetComponent<CropHandler>().enabled = true;
                 }
             }
-            finishAt83.SetActive(false);
         }
         #endregion
 

@@ -126,7 +126,9 @@ namespace FarmSim
                         GameplayManager.Instance.tutorialhandler.VehicleControlsTuto();
                     }
                     GameplayManager.Instance.hud.Joystick.SetActive(false);
-                    VehicleManager.instance.SwitchToVehicle(currLevel.levelTasks[0].transportLevelInfo.tractorTrolley.GetComponent<VehicleController>(), CharacterManager.Instance.Player,true);
+                    // The vehicle the player is put in is the current one, for key X and the level end.
+                    GameplayManager.Instance.currentVehicle = currLevel.levelTasks[0].transportLevelInfo.tractorTrolley.GetComponent<VehicleController>();
+                    VehicleManager.instance.SwitchToVehicle(GameplayManager.Instance.currentVehicle, CharacterManager.Instance.Player,true);
 
                 }
                 else if (currLevel.melodyGameData != null)
@@ -174,6 +176,13 @@ namespace FarmSim
                 currLevelTask = currLevel.levelTasks[currTaskInd];
                 if (currLevelTask.isFarmersTask)
                 {
+                    // The farm of an earlier field task is done: its vehicle goes and the field moves
+                    // to its next state. The last field task's farm stays active for the level end.
+                    for (int i = 0; i < allFarms.Length; i++)
+                    {
+                        if (allFarms[i].isActiveFarm)
+                            allFarms[i].DeactivateFarm();
+                    }
                     GameplayManager.Instance.hud.UpdateProgressBar(0);
                     // Always assigns Wheat whatever the task; the other fields show their
                     // temporary crop.

@@ -19,6 +19,11 @@ namespace FarmSim {
 
 		void Start () {
 			CropManager.instance.vehicleInput = this;
+			// Crops register themselves once, at their Start, so a vehicle taking over gets the
+			// shown crops itself.
+			foreach (CropHandler crop in FindObjectsOfType<CropHandler> ()) {
+				RegisterCrop (crop);
+			}
 			hud = CropManager.instance.HUD;
 			if (FindObjectOfType<VehicleCameraController> ()) {
 				FindObjectOfType<VehicleCameraController> ().target = this.transform;
@@ -261,8 +266,12 @@ namespace FarmSim {
 			return int.Parse (cropName);
 		}
 
+		/// <summary>
+		/// Takes only crops not yet worked: working a crop disables its CropHandler, and a crop's
+		/// delayed registration may come after that.
+		/// </summary>
 		public void RegisterCrop (CropHandler newCrop) {
-			if (!activeCrops.Contains (newCrop)) {
+			if (newCrop.enabled && !activeCrops.Contains (newCrop)) {
 				activeCrops.Add (newCrop);
 			}
 		}

@@ -184,6 +184,7 @@ namespace UnityEngine
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
         public static float Abs(float f) => Math.Abs(f);
+        public static int RoundToInt(float f) => (int)Math.Round(f);
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Cos(float f) => (float)Math.Cos(f);
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;

@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -45,6 +46,9 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t = 0f) => Engine.Destroy(obj, t);
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => Engine.FindObjectOfType(type);
+        /// <summary>The components of type T on active objects, enabled or not.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Object =>
+            Engine.objects.FindAll(o => !o.destroyed && o.activeInHierarchy).SelectMany(o => o.GetComponents<T>()).ToArray();
     }
 
     public sealed class GameObject : Object
@@ -102,18 +106,18 @@ namespace UnityEngine
             var all = GetComponentsInChildren<T>();
             return all.Length > 0 ? all[0] : default;
         }
-        /// <summary>This object's components and those of its active children, depth first.</summary>
-        public T[] GetComponentsInChildren<T>()
+        /// <summary>This object's components and those of its children, depth first: active ones only unless includeInactive.</summary>
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var list = new List<T>();
-            Collect(this, list);
+            Collect(this, list, includeInactive);
             return list.ToArray();
         }
-        static void Collect<T>(GameObject go, List<T> list)
+        static void Collect<T>(GameObject go, List<T> list, bool includeInactive)
         {
             foreach (var c in go.components) if (c is T t) list.Add(t);
             foreach (var child in go.transform.children)
-                if (child.gameObject.activeSelf) Collect(child.gameObject, list);
+                if (includeInactive || child.gameObject.activeSelf) Collect(child.gameObject, list, includeInactive);
         }
         public T GetComponentInParent<T>()
         {
@@ -146,7 +150,7 @@ namespace UnityEngine
         public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
-        public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
         public void SendMessage(string methodName, object value = null) => go.SendMessage(methodName, value);
     }
