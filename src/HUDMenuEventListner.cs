@@ -596,8 +596,8 @@ public class HUDMenuEventListner : MonoBehaviour {
             vp.SetEbrake(0);
 
 
-        // We don't need these unless they are enabled in the menu
-        vp.SetBoost(false);
+        // We don't need these unless they are enabled in the menu. Boost is left to the boost
+        // pickup, which ends its own boost.
         vp.SetPitch(0);
         vp.SetYaw(0);
         vp.SetRoll(0);

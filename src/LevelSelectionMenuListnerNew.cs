@@ -50,8 +50,10 @@ public class LevelSelectionMenuListnerNew : MonoBehaviour {
             CurrentLevelClicked = int.Parse(gameObject.name);
             if (UserPrefs.unlockLevelsArraysNew[int.Parse(gameObject.name) - 1])
             {
-                // Selecting a level always sets the episode to 1.
+                // Selecting a level always sets the episode to 1, and the level starts from its
+                // start, not from a checkpoint of another run.
                 UserPrefs.currentEpisode = 1; UserPrefs.currentLevel = int.Parse(gameObject.name);
+                UserPrefs.isCheckpointCollected = false;
 
                 SingeltonBase<GAManager>.Instance.LogDesignEvent("LevelSelectionMenu" + ":" + "Level" + UserPrefs.currentLevel + ":" + "Selected");
                 SingeltonBase<MenuManager>.Instance.SwitchNextMenu();

@@ -31,8 +31,8 @@ public class WheelControllerGenericNew : MonoBehaviour {
 
 	    isLevelFinished = false;
 
-	    // When a checkpoint was collected earlier, the run starts from it instead of the scene
-	    // placement.
+	    // When a checkpoint was collected in an earlier run of this level that was not finished,
+	    // the run starts from it instead of the scene placement.
 	    if (UserPrefs.isCheckpointCollected)
 	    {
 			transform.position = UserPrefs.respawnPosition;
@@ -201,6 +201,8 @@ public class WheelControllerGenericNew : MonoBehaviour {
         SingeltonBase<GameManager>.Instance.ChangeState(GameManager.SoundState.LEVELSUCCESSSOUND, GameManager.GameState.LEVELCOMPLETE);
 
         engineAudio.mute = true;
+        // A finished level is played again from its start.
+        UserPrefs.isCheckpointCollected = false;
         UserPrefs.Save();
     }
 

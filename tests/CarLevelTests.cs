@@ -25,13 +25,14 @@ public class CarLevelTests : EngineTest
         var wheel = car.GetComponent<WheelControllerGenericNew>();
         Zone("LevelCompleteTrigger", car.transform.position + car.transform.forward * 6);
         Engine.Frame();
+        UserPrefs.isCheckpointCollected = true;
         wheel.MuteEngineSound();
         wheel.UnMuteEngineSound();
         Assert.False(wheel.engineAudio.mute);
         hud.onPressAccelerateForward(true);
         Engine.Run(6f);
         Assert.DoesNotContain(Logs, l => l.StartsWith("Exception"));
-        Assert.True(State == GameState.LEVELCOMPLETE && hud.GetRemainingTime() > 0);
+        Assert.True(State == GameState.LEVELCOMPLETE && hud.GetRemainingTime() > 0 && !UserPrefs.isCheckpointCollected);
         Assert.Equal((int)hud.GetRemainingTime(), UserPrefs.LEVELCOMPLETE_TIMEBONUS);
         int next = level == unlocked ? unlocked + 1 : unlocked;
         Assert.Equal(next, PlayerPrefs.GetInt("unlockedLevel"));
@@ -140,7 +141,8 @@ public class CarLevelTests : EngineTest
     [Fact]
     public void RingCameraBackZoneAndBoostPickup()
     {
-        var (_, car, cam, vp) = Level();
+        var (hud, car, cam, vp) = Level();
+        vp.maxSpeed = 2;
         var rings = new GameObject().AddComponent<RingsManager>();
         rings.rings = new[] { Zone("Ring1", car.transform.position, "Ring"), Zone("Ring2", Far, "Ring") };
         rings.rings[1].SetActive(false);
@@ -149,6 +151,11 @@ public class CarLevelTests : EngineTest
         Engine.Frame();
         Assert.True(!rings.rings[0].activeSelf && rings.rings[1].activeSelf);
         Near(car.transform.position - car.transform.forward * cam.distance + Vector3.up * cam.height, cam.transform.position);
-        Assert.True(vp.boostButton && !boost.activeSelf);
+        Assert.False(boost.activeSelf);
+        hud.onPressAccelerateForward(true);
+        Engine.Run(1.6f); // the top speed is raised for the pickup's 1.7 s
+        Assert.Equal(1.5f * vp.maxSpeed, vp.speed);
+        Engine.Run(0.4f);
+        Assert.Equal(vp.maxSpeed, vp.speed);
     }
 }

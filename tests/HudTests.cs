@@ -152,13 +152,15 @@ public class HudTests : EngineTest
     [Fact]
     public void BackDriveTurnsAccelerateIntoBrake()
     {
-        var (hud, _, _, vp) = Level();
+        var (hud, car, _, vp) = Level();
         Engine.Frame();
+        Vector3 start = car.transform.position;
         hud.onClickFwdDrive();
         Assert.True(!hud.btnFwdDrive.activeSelf && hud.btnRwdDrive.activeSelf);
         hud.onPressAccelerateForward(true);
-        Engine.Frame();
+        Engine.Run(1f);
         Assert.True(vp.brakeInput == 1 && vp.accelInput == 0);
+        Near(-car.transform.forward, (car.transform.position - start).normalized);
         hud.onClickRwdDrive();
         Engine.Frame();
         Assert.True(hud.btnFwdDrive.activeSelf && !hud.btnRwdDrive.activeSelf);

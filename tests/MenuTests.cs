@@ -37,7 +37,12 @@ public class MenuTests : EngineTest
         Assert.True(!b[0].lockedSprite.activeSelf && b[0].iconSprite.activeSelf && !b[0].SelectedSprite.activeSelf);
         Assert.True(!b[1].lockedSprite.activeSelf && b[1].SelectedSprite.activeSelf);
         Assert.True(b[2].lockedSprite.activeSelf && !b[2].iconSprite.activeSelf && !b[2].SelectedSprite.activeSelf);
+        UserPrefs.isCheckpointCollected = true;
+        UserPrefs.respawnPosition = Vector3.one;
         b[0].SendMessage("OnClick");
+        var car = new GameObject().AddComponent<WheelControllerGenericNew>();
+        Engine.Frame();
+        Assert.Equal(Vector3.zero, car.transform.position); // not another run's checkpoint
         Assert.True(UserPrefs.currentLevel == 1 && UserPrefs.currentEpisode == 1);
         Assert.Contains("Log: Analytics design event: LevelSelectionMenu:Level1:Selected", Logs);
         Assert.True(!menus[0].activeSelf && menus[1].activeSelf);

@@ -1,11 +1,12 @@
 // Stand-in for the car physics package of the timed driving levels (VehicleParent, VehicleStats,
 // VehicleDamage, DetachablePart, StuntDetect), which is not available here: VehicleParent turns its
-// inputs into a speed and a heading each fixed step and moves its Rigidbody; VehicleStats reads them.
+// inputs into a speed and a heading each fixed step and moves its Rigidbody (a held brake reverses once
+// stopped); VehicleStats reads them.
 using UnityEngine;
 
 public class VehicleParent : MonoBehaviour
 {
-    public float maxSpeed = 30f, acceleration = 8f, brakeDeceleration = 20f, turnRate = 60f;
+    public float maxSpeed = 30f, reverseSpeed = 8f, acceleration = 8f, brakeDeceleration = 20f, turnRate = 60f;
     public float accelInput, brakeInput, ebrakeInput, steerInput;
     public bool boostButton;
     public float speed { get; private set; }
@@ -25,8 +26,12 @@ public class VehicleParent : MonoBehaviour
     {
         float dt = Time.deltaTime, top = boostButton ? maxSpeed * 1.5f : maxSpeed;
         float braking = Mathf.Max(brakeInput, ebrakeInput);
-        speed = braking > 0f ? Mathf.MoveTowards(speed, 0f, brakeDeceleration * braking * dt)
-            : Mathf.MoveTowards(speed, accelInput * top, acceleration * dt);
+        // The brake acts as reverse: once the car has stopped, a held brake drives it backwards.
+        if (brakeInput > 0f && ebrakeInput == 0f && speed <= 0f)
+            speed = Mathf.MoveTowards(speed, -reverseSpeed * brakeInput, acceleration * dt);
+        else
+            speed = braking > 0f ? Mathf.MoveTowards(speed, 0f, brakeDeceleration * braking * dt)
+                : Mathf.MoveTowards(speed, accelInput * top, acceleration * dt);
         transform.rotation = Quaternion.AngleAxis(steerInput * turnRate * dt * Mathf.Min(1f, speed / 5f), Vector3.up) * transform.rotation;
         var body = GetComponent<Rigidbody>();
         if (body && !body.isKinematic) body.velocity = transform.forward * speed;
@@ -38,7 +43,7 @@ public class VehicleStats : MonoBehaviour
 {
     public float gearSpan = 8f;
 
-    float MetresPerSecond => GetComponent<VehicleParent>().speed;
+    float MetresPerSecond => Mathf.Abs(GetComponent<VehicleParent>().speed);
     public float Speed => MetresPerSecond * 3.6f;
     public string Gear => MetresPerSecond < 0.1f ? "N" : (1 + (int)(MetresPerSecond / gearSpan)).ToString();
     public float RPM => 800f + MetresPerSecond % gearSpan / gearSpan * 8200f;
