@@ -124,6 +124,7 @@ public class CarLevelTests : EngineTest
         Near(checkpoint.transform.position, UserPrefs.respawnPosition);
         part.transform.localPosition += Vector3.up;
         hud.onReleaseAccelerateForward();
+        Engine.Run(3f); // the car rolls to rest
         hud.leftRespawnBtn.GetComponent<TweenScale>().enabled = true;
         hud.onPressRespawn(true);
         Assert.False(hud.leftRespawnBtn.GetComponent<TweenScale>().enabled);
@@ -133,6 +134,10 @@ public class CarLevelTests : EngineTest
         Assert.True(!body.enabled && vp.brakeInput == 1 && car.GetComponent<Rigidbody>().isKinematic);
         Engine.Run(1f);
         Assert.True(body.enabled && vp.brakeInput == 0 && !car.GetComponent<Rigidbody>().isKinematic);
+        Assert.Equal(0f, vp.speed); // the held brake built up no reverse speed while the body was kinematic
+        hud.onPressAccelerateForward(true);
+        Engine.Run(0.6f);
+        Assert.True(Vector3.Dot(car.transform.position - checkpoint.transform.position, checkpoint.transform.forward) > 0);
         var nextRun = new GameObject().AddComponent<WheelControllerGenericNew>();
         Engine.Frame();
         Near(checkpoint.transform.position, nextRun.transform.position);

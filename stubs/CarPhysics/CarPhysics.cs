@@ -1,7 +1,7 @@
 // Stand-in for the car physics package of the timed driving levels (VehicleParent, VehicleStats,
 // VehicleDamage, DetachablePart, StuntDetect), which is not available here: VehicleParent turns its
 // inputs into a speed and a heading each fixed step and moves its Rigidbody (a held brake reverses once
-// stopped); VehicleStats reads them.
+// stopped; a kinematic body holds the car at rest); VehicleStats reads them.
 using UnityEngine;
 
 public class VehicleParent : MonoBehaviour
@@ -24,6 +24,8 @@ public class VehicleParent : MonoBehaviour
 
     void FixedUpdate()
     {
+        var body = GetComponent<Rigidbody>();
+        if (body && body.isKinematic) { speed = 0f; return; }
         float dt = Time.deltaTime, top = boostButton ? maxSpeed * 1.5f : maxSpeed;
         float braking = Mathf.Max(brakeInput, ebrakeInput);
         // The brake acts as reverse: once the car has stopped, a held brake drives it backwards.
@@ -33,8 +35,7 @@ public class VehicleParent : MonoBehaviour
             speed = braking > 0f ? Mathf.MoveTowards(speed, 0f, brakeDeceleration * braking * dt)
                 : Mathf.MoveTowards(speed, accelInput * top, acceleration * dt);
         transform.rotation = Quaternion.AngleAxis(steerInput * turnRate * dt * Mathf.Min(1f, speed / 5f), Vector3.up) * transform.rotation;
-        var body = GetComponent<Rigidbody>();
-        if (body && !body.isKinematic) body.velocity = transform.forward * speed;
+        if (body) body.velocity = transform.forward * speed;
     }
 }
 
