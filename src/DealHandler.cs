@@ -105,9 +105,8 @@ public class DealHandler : MonoBehaviour
             case DialogueType.Accept:
                 {
                     msg = CurrentDealer.SuccessDialogue;
-                    // HandleAcceptance calls NextDialogue, which calls ShowMessage again, so the
-                    // dialogue after Accept is shown before this message is sent and this message
-                    // is sent last.
+                    // When a dialogue follows Accept, HandleAcceptance shows it through NextDialogue
+                    // before this message is sent, so this message is sent last.
                     HandleAcceptance(); // accept it automatically
                     break;
                 }
@@ -201,7 +200,8 @@ public class DealHandler : MonoBehaviour
     {
         IsBidAccepted = true;
         QuitUI();
-        NextDialogue();
+        if (HasNextDialogue())
+            NextDialogue();
     }
 
     private void HandleRejection()

@@ -455,6 +455,9 @@ public class HUDMenuEventListner : MonoBehaviour {
         if (soundManagerAudio)
         {
             soundManagerAudio.volume*=1.25f;
+            // An accelerate still held also gives back its halving.
+            if (soundChanged)
+                soundManagerAudio.volume *= 2f;
         }   
     }
 
@@ -501,6 +504,8 @@ public class HUDMenuEventListner : MonoBehaviour {
             //increase game play time.
             if (userStartedDriving)
                 time += Time.deltaTime;
+            // Fewer seconds give more stars: within timeFor3Stars 3, then 2 and 1, else 0.
+            starsForCurrentLevel = time <= timeFor3Stars ? 3 : time <= timeFor2Stars ? 2 : time <= timeFor1Stars ? 1 : 0;
             // making technical fluctuations in time tolerable.
             if ((time % 1 > 0.0f && time % 1 < 0.3f))
                 UserPrefs.starsForCurrentLevel = starsForCurrentLevel;

@@ -32,6 +32,9 @@ public class HealthManager : MonoBehaviour {
     }
 	
 	public void ApplyDamage(float Damage) {
+		// A dead target takes no more hits, so it scores, dies and fails the level once.
+		if (HealthCount < 1)
+			return;
 		// Each hit removes Damage minus DamageDepleter: Damage 30 with DamageDepleter 10 takes 100
 		// to 80, a fill of 0.8 against OriginalHealth 100.
 		HealthCount -= Damage - DamageDepleter;

@@ -81,6 +81,9 @@ public class AnimalTests : EngineTest
         Engine.Run(0.2f);
         Assert.Equal(AnimalTask.Chasing, wolf.startTask);
         Assert.True(anim.GetBool("chase"));
+        prey.position = wolf.transform.position; // back in range: no queued switch forces a chase again
+        Engine.Run(0.2f);
+        Assert.Equal(AnimalTask.Attack, wolf.startTask);
     }
 
     [Fact]
@@ -210,6 +213,7 @@ public class AnimalTests : EngineTest
         health.ApplyDamage(20);
         Assert.Same(other, sheep.Target);
         health.ApplyDamage(50);
+        health.ApplyDamage(50); // a dead sheep scores once
         Assert.Equal(health.Score, L.Gameplay.Score);
         Assert.Equal(AnimalTask.Death, sheep.startTask);
         Engine.Run(1.1f);

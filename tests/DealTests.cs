@@ -98,13 +98,17 @@ public class DealTests : EngineTest
     public void OfferForTooManySheepShowsTheErrorAndSellingTheLastSheepShortOfTargetFails()
     {
         Meet(3, 1000, new Deal { NumberOfSheeps = 5, AmountOffered = 2000 }, new Deal { NumberOfSheeps = 3, AmountOffered = 300 });
+        H.Dialogues = H.Dialogues.Take(4).ToArray(); // Accept is the last
         Hud.StartConversation();
+        Hud.NextMessage();
+        Hud.NextMessage();
         Hud.AcceptDeal(0);
         Assert.True(Hud.ErrorMessage.activeSelf);
         Assert.Equal((3, 0), (H.NumberofAvailableProducts, H.EarnedAmount));
         Engine.Run(1.6f);
         Assert.False(Hud.ErrorMessage.activeSelf);
         Hud.AcceptDeal(1);
+        Assert.Equal(D.SuccessDialogue, Hud.ConversationText.text);
         Engine.Frame();
         Assert.StartsWith("Failed Deal", Hud.ResultantText.text);
         Engine.Run(6.1f);

@@ -18,12 +18,15 @@ public class FarmingTests : EngineTest
         Assert.Equal(f.vehicleStartPos.forward, v.transform.forward);
         Assert.Same(f.barrenMat, r.material);
         Assert.True(f.finishAt83.activeSelf && Skidmarks.instance.marks[(int)FarmersJob.cultivate].activeSelf);
+        var crop = f.finishAt83.transform.GetChild(0).GetChild(0);
+        float y = crop.localPosition.y;
         f.DeactivateFarm();
         Engine.Frame();
         Assert.True(v == null);
         Assert.Same(f.cultivatedMat, r.material);
         Assert.False(f.finishAt83.activeSelf);
         f.ActivateFarm(FarmersJob.sow, FarmableCrop.Wheat);
+        Assert.Equal(y, crop.localPosition.y); // shown again, not sunk
         f.DeactivateFarm();
         Assert.True(f.sprayCrops[0].activeSelf);
         f.ActivateFarm(FarmersJob.spray, FarmableCrop.Wheat);

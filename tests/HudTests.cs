@@ -114,6 +114,11 @@ public class HudTests : EngineTest
         Assert.Equal(5f, hud.GetRemainingTime(), 1);
         hud.OnClickCameraLeft();
         Near(car.transform.position - car.transform.right * cam.distance + Vector3.up * cam.height, cam.transform.position);
+        // 5 s is within 70% of the level's time: 3 stars; past its whole time: none.
+        Assert.Equal(3, UserPrefs.starsForCurrentLevel);
+        hud.AddTime(Constants.timePerLevel[0, UserPrefs.currentLevel - 1]);
+        Engine.Run(1f);
+        Assert.Equal(0, UserPrefs.starsForCurrentLevel);
     }
 
     [Fact]

@@ -190,9 +190,10 @@ namespace FarmSim
                     SetAnimationTag(AttackTag);
                 }
             }
-            else
+            else if (!IsInvoking("SwitchToChase"))
             {
-                // The animal switches back to chasing one second after the target leaves range.
+                // The animal switches back to chasing one second after the target leaves range;
+                // one switch is queued at a time.
                 Invoke("SwitchToChase", 1.0f);
             }
         }

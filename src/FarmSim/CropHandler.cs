@@ -46,6 +46,15 @@ namespace FarmSim {
             }
         }
 
+        void OnEnable()
+        {
+            // Raises the crop that OnDisable sank, so a grid shown again for the next job shows it.
+            if (transform.childCount > 0)
+            {
+                transform.GetChild(0).localPosition += new Vector3(0, 2f, 0);
+            }
+        }
+
         void OnDisable()
         {
             // Needs a Collider. Disabling hides the crop by sinking its first child 2 units.

@@ -88,7 +88,8 @@ namespace FarmSim
 
         private void Update()
         {
-            if (Input.GetKeyDown(KeyCode.X))
+            // On foot with no vehicle to leave, key X does nothing.
+            if (Input.GetKeyDown(KeyCode.X) && GameplayManager.Instance.currentVehicle)
             {
                 SwitchFromVehicle(GameplayManager.Instance.currentVehicle, CharacterManager.Instance.Player);
             }
@@ -105,7 +106,7 @@ namespace FarmSim
 
         public GameObject GiveMeAVehicleFor(FarmersJob thisfarmersJob)
         {
-            GameObject VehiclePrefab = new GameObject();
+            GameObject VehiclePrefab = null;
             // Every 6 levels move up one vehicle: levels 1-6 give 0, 7-12 give 1, and 13 gives 2;
             // the modulo then wraps past the end of each array.
             int index = UserPrefs.currentLevel-1;
@@ -127,9 +128,10 @@ namespace FarmSim
                     break;
                 case FarmersJob.none:
                     Debug.LogError("No Vehicle Defined for the " + thisfarmersJob.ToString());
+                    VehiclePrefab = new GameObject();
                     break;
             }
-            // For FarmersJob.none this instantiates the empty GameObject made above, so a spare
+            // For FarmersJob.none this instantiates the empty GameObject made there, so a spare
             // empty object is still returned.
             VehiclePrefab = Instantiate(VehiclePrefab);
             GivenWhicle = VehiclePrefab;

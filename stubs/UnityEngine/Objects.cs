@@ -181,6 +181,7 @@ namespace UnityEngine
         /// <summary>Calls the named method, private ones too, after delay seconds of scaled time.</summary>
         public void Invoke(string methodName, float delay) =>
             Engine.invokes.Add(new Engine.Pending { owner = this, method = methodName, at = Time.time + delay });
+        public bool IsInvoking(string methodName) => Engine.invokes.Exists(p => p.owner == this && p.method == methodName);
     }
 
     public sealed class Coroutine
