@@ -32,6 +32,7 @@ public class FarmingTests : EngineTest
         f.ActivateFarm(FarmersJob.spray, FarmableCrop.Wheat);
         Assert.True(f.finish4x5.activeSelf);
         f.DeactivateFarm();
+        Assert.True(f.finish4x5.activeSelf); // the harvest works the spray grid
         Assert.False(f.sprayCrops[0].activeSelf);
         Assert.True(f.harvestCrops[0].activeSelf);
     }

@@ -212,14 +212,13 @@ namespace FarmSim
         }
 
         /// <summary>
-        /// Hides the spray grid, then re-enables every collider and CropHandler in it so the field
-        /// can be farmed again.
+        /// Re-enables every collider and CropHandler in the spray grid so the field can be farmed
+        /// again.
         /// </summary>
         private void ResetAndDisableFarmCollidersForSpraying4x5()
         {
-            finish4x5.SetActive(false);
             finish4x5.GetComponent<Collider>().enabled = true;
-            var finishColliders = finish4x5.GetComponentsInChildren<Collider>(true);
+            var finishColliders = finish4x5.GetComponentsInChildren<Collider>();
             foreach (var f in finishColliders)
             {
                 f.enabled = true;
@@ -229,6 +228,8 @@ namespace FarmSim
                     f.GetComponent<CropHandler>().enabled = true;
                 }
             }
+            // Hides finishAt83, not finish4x5, so the spray grid stays active.
+            finishAt83.SetActive(false);
         }
 
 
