@@ -207,8 +207,8 @@ public class HUDMenuEventListner : MonoBehaviour {
 		PopulateSnippets(GameplayManager.Instance.dealHandler.CurrentDealer);
 	}
 
-	public void NextMessage(bool DI = false){
-		GameplayManager.Instance.dealHandler.NextDialogue(DI);
+	public void NextMessage(bool DoubleIncrement = false){
+		GameplayManager.Instance.dealHandler.NextDialogue(DoubleIncrement);
 	}
 
 	public void AcceptOffer(){
@@ -302,7 +302,7 @@ public class HUDMenuEventListner : MonoBehaviour {
 	/// Removes the loading object three seconds after the HUD starts, which lets the first frames
 	/// of the level settle behind it.
 	/// </summary>
-	IEnumerator DestroyLoading1()
+	IEnumerator DestroyLoading()
 	{
 		yield return new WaitForSeconds(3f);
 		Destroy(GameObject.FindGameObjectWithTag("Loading"));
@@ -332,7 +332,7 @@ public class HUDMenuEventListner : MonoBehaviour {
         SingeltonBase<GAManager>.Instance.LogProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Start, "indoor", "LevelStart", "Level" + UserPrefs.currentLevel,0);
 
         UserPrefs.islevelStart = true;
-        StartCoroutine(DestroyLoading1());
+        StartCoroutine(DestroyLoading());
 		orientation = Input.deviceOrientation;
 		isBrakePressed= false;
 		isReverse = false;

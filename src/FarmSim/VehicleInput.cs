@@ -238,23 +238,23 @@ namespace FarmSim {
 				reachedTarget = true;
 			}
 			if (reachedTarget == true) {
-				CropHandler target = null;
+				CropHandler targetCrop = null;
 				int lowestTargetIndex = 0;
 				int currentCheckedIndex = 0;
 				if (activeCrops.Count > 0) {
-					target = activeCrops [0];
+					targetCrop = activeCrops [0];
 					lowestTargetIndex = GetIndexFromName (activeCrops [0].gameObject.name);
 					for (int i = 1; i < activeCrops.Count; i++) {
 						currentCheckedIndex = GetIndexFromName (activeCrops [i].gameObject.name);
 						if (currentCheckedIndex < lowestTargetIndex) {
 							lowestTargetIndex = currentCheckedIndex;
-							target = activeCrops [i];
+							targetCrop = activeCrops [i];
 						}
 					}
 
 					reachedTarget = false;
-					targetPos = target.transform.position;
-					targetCropHandler = target;
+					targetPos = targetCrop.transform.position;
+					targetCropHandler = targetCrop;
 				}
 			}
 		}
