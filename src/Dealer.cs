@@ -47,7 +47,7 @@ public class Dealer : MonoBehaviour
     /// </summary>
     public void ToggleCash(float f)
     {
-        bool b = f == 1 ? true : false;
+        bool b = f == 1;
         if (Cash)
             Cash.SetActive(b);
     }

@@ -950,7 +950,7 @@ public class HUDMenuEventListner : MonoBehaviour {
             BL.SetActive(true);
             BR.SetActive(true);
             RR.SetActive(true);
-            Camera.main.GetComponent<EVP.VehicleCameraController>().smoothFollow.followVelocity = (true);
+            Camera.main.GetComponent<EVP.VehicleCameraController>().smoothFollow.followVelocity = true;
         }
         
     }

@@ -88,7 +88,6 @@ namespace FarmSim {
             Mesh mainMesh = meshFilter.mesh;
             Vector3 wind = CropManager.instance.windVec;
             Vector3 oldwind = Vector3.zero;
-            mainMesh = meshFilter.mesh;
             backupMeshVertices = mainMesh.vertices;
 
             // Dance loop
@@ -96,17 +95,16 @@ namespace FarmSim {
             {
 
                 wind = CropManager.instance.windVec;
-                // tempVert is the same array as backupMeshVertices, so each pass adds only the
-                // wind change since the last one. A change of 0.02 at z 3 shifts x by 0.03.
-                Vector3[] tempVert = backupMeshVertices;
-                for (int i = 0; i < tempVert.Length; i++)
+                // The kept vertices are moved in place, so each pass adds only the wind change
+                // since the last one. A change of 0.02 at z 3 shifts x by 0.03.
+                for (int i = 0; i < backupMeshVertices.Length; i++)
                 {
-                    tempVert[i].x += 0.5f*(wind.x - oldwind.x) * tempVert[i].z;
-                    tempVert[i].y += 0.5f*(wind.z - oldwind.z) * tempVert[i].z;
+                    backupMeshVertices[i].x += 0.5f*(wind.x - oldwind.x) * backupMeshVertices[i].z;
+                    backupMeshVertices[i].y += 0.5f*(wind.z - oldwind.z) * backupMeshVertices[i].z;
                 }
 
                 oldwind = wind;
-                mainMesh.vertices = tempVert;
+                mainMesh.vertices = backupMeshVertices;
                 // A random interval keeps crops from swaying in step.
                 yield return new WaitForSeconds(Random.Range(0.1f, 0.5f));
             }
